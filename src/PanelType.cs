@@ -1,0 +1,7 @@
+public enum PanelType
+{
+    StartPanel,
+    GamePanel,
+    SettlePanel,
+    MakesurePopup
+}
