@@ -101,7 +101,7 @@ public class Scene
 
         string said = "";
         if (words.Length > 0 && widget == null) said = "commands: click NAME, tap X Y (0 to 6), toggle NAME, quit\n";
-        else if (widget != null && !OnScreen(widget.transform)) said = string.Join(" ", words.Skip(1)) + " is not on screen\n";
+        else if (widget != null && !OnScreen(widget.transform)) said = command.Trim() + ": not on screen\n";
         else if (widget is Toggle toggle) toggle.isOn = !toggle.isOn;
         else if (widget is Button button) button.onClick.Invoke();
 
