@@ -114,7 +114,7 @@ public static class LocalSaveUtil
 
     public static void ClearForTest()
     {
-        PlayerPrefs.SetInt(HasSaveData, 0);
+        SetPauseState(0);
         PlayerPrefs.SetInt(ScoreRecord, 0);
         PlayerPrefs.SetInt(TouchCountRecord, 0);
         PlayerPrefs.SetInt(IsFirstEnterGame,0);

@@ -232,6 +232,8 @@ public class GameTests : IDisposable
         LocalSaveUtil.SetFirstEnterState(1);
         GameManager.instance.ClearLocalDataForTest();
         Assert.Contains("测试", Captured(GameManager.instance.Test));
+        Run("click BackToStartBtn", "click StartBtn");
+        Assert.Contains("[EasyBtn]", screen);
         Launch();
         Assert.Contains("开始游戏", screen);
         Assert.True(LocalSaveUtil.IsFirstTimeEnterGame());
