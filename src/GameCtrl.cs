@@ -65,7 +65,7 @@ public class GameCtrl : MonoBehaviour
 
             // Both the board and the pause flag are saved here, so a relaunch resumes this game
             // rather than dealing a fresh one.
-            LocalSaveUtil.SaveDate();
+            LocalSaveUtil.SaveData();
             LocalSaveUtil.SetPauseState(1);
         }
 
@@ -111,7 +111,7 @@ public class GameCtrl : MonoBehaviour
         isGenerateRandom = false;
 
 
-        LocalSaveUtil.SaveDate();
+        LocalSaveUtil.SaveData();
 
         // The game ends only when the board is full right after a spawn, not when no merge is
         // left.

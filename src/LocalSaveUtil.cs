@@ -21,7 +21,7 @@ public static class LocalSaveUtil
     public static readonly string IsFirstEnterGame = "IsFirstEnterGame";
     public static readonly string ScoreRecord = "PauseScoreRecord";
     public static readonly string TouchCountRecord = "PauseTouchCountRecord";
-    public static readonly string GridObjsScoreRecoed = "GridObjsScoreRecoed";
+    public static readonly string GridObjsScoreRecord = "GridObjsScoreRecoed";
     private static int isPause = 0;
     private static int isHard = 0;
     /// <summary>
@@ -64,13 +64,13 @@ public static class LocalSaveUtil
         return notFirstEnterGame == 0;
     }
 
-    public static void SaveDate()
+    public static void SaveData()
     {
         UISystem ui = GameManager.instance.UI;
         GameCtrl gameCtrl = GameManager.instance.GetGameCtrl();
         // Score is a float on the panel and is truncated on save.
         PlayerPrefs.SetInt(ScoreRecord, (int)ui.HGamePanel.Score);
-        PlayerPrefs.SetInt(TouchCountRecord, (int)ui.HGamePanel.TouchCount);
+        PlayerPrefs.SetInt(TouchCountRecord, ui.HGamePanel.TouchCount);
         GridObj[] gridObjs = gameCtrl.GetGridObjs();
         StringBuilder sb = new StringBuilder();
         for (int i = 0; i < gridObjs.Length; i++)
@@ -81,7 +81,7 @@ public static class LocalSaveUtil
             sb.Append(",");
         }
 
-        PlayerPrefs.SetString(GridObjsScoreRecoed, sb.ToString());
+        PlayerPrefs.SetString(GridObjsScoreRecord, sb.ToString());
     }
 
     public static void SaveHighScore(int Score)
@@ -103,7 +103,7 @@ public static class LocalSaveUtil
         resumeData.Score = PlayerPrefs.GetInt(ScoreRecord);
         resumeData.TouchCount = PlayerPrefs.GetInt(TouchCountRecord);
         // Expects 49 saved entries; an empty or short string would make Convert or the index fail.
-        string[] values = PlayerPrefs.GetString(GridObjsScoreRecoed).Split(',');
+        string[] values = PlayerPrefs.GetString(GridObjsScoreRecord).Split(',');
         resumeData.gridObjsData = new int[GameCtrl.MaxCount];
         for (int i = 0; i < GameCtrl.MaxCount; i++)
         {
@@ -118,6 +118,6 @@ public static class LocalSaveUtil
         PlayerPrefs.SetInt(ScoreRecord, 0);
         PlayerPrefs.SetInt(TouchCountRecord, 0);
         PlayerPrefs.SetInt(IsFirstEnterGame,0);
-        PlayerPrefs.SetString(GridObjsScoreRecoed, "");
+        PlayerPrefs.SetString(GridObjsScoreRecord, "");
     }
 }

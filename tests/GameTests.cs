@@ -106,7 +106,7 @@ public class GameTests : IDisposable
         Assert.Equal(40, Board().Count(level => level == -1));
         Assert.Contains("当前分数: 0", screen);
         Assert.Contains("点击次数: 0", screen);
-        Assert.Equal(string.Concat(Board().Select(level => level + ",")), PlayerPrefs.GetString(LocalSaveUtil.GridObjsScoreRecoed));
+        Assert.Equal(string.Concat(Board().Select(level => level + ",")), PlayerPrefs.GetString(LocalSaveUtil.GridObjsScoreRecord));
         Assert.Equal(1, PlayerPrefs.GetInt(LocalSaveUtil.HasSaveData));
         Assert.Equal(1, PlayerPrefs.GetInt(LocalSaveUtil.GameModel));
     }
@@ -146,7 +146,7 @@ public class GameTests : IDisposable
         Assert.Contains("当前模式： 疯狂", screen);
         Assert.Equal(5, PlayerPrefs.GetInt(LocalSaveUtil.HardHighScoreData));
         Assert.Equal(0, PlayerPrefs.GetInt(LocalSaveUtil.EasyHighScoreData));
-        Assert.DoesNotContain("-1", PlayerPrefs.GetString(LocalSaveUtil.GridObjsScoreRecoed));
+        Assert.DoesNotContain("-1", PlayerPrefs.GetString(LocalSaveUtil.GridObjsScoreRecord));
         Run("click BackStartPanelBtn");
         Assert.Contains("疯狂模式最高分： 5", screen);
         Assert.Contains("开始游戏", screen);
