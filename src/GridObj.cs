@@ -34,16 +34,13 @@ public class GridObj : MonoBehaviour
     /// The cell's column comes from ID % colCount and its row from ID / rowCount. For example, ID
     /// 16 gives x=2, y=2.
     /// </summary>
-    public void Init(GameCtrl handle, int ID)
+    public void Init(GameCtrl gameCtrl, int ID)
     {
-        manager = handle;
+        manager = gameCtrl;
         this.id = ID;
 
-        int c = ID % manager.colCount;
-        int r = ID / manager.rowCount;
-
-        x = c;
-        y = r;
+        x = ID % manager.colCount;
+        y = ID / manager.rowCount;
 
         rectTransform = GetComponent<RectTransform>();
         rectTransform.sizeDelta = Vector2.one * GridObj.GridSize;
@@ -117,21 +114,21 @@ public class GridObj : MonoBehaviour
         int maxSideR = manager.rowCount - y > y ? manager.colCount - y : y;
         for (int i = 1; i <= maxSideR; i++)
         {
-            int right = index + i * manager.rowCount;
+            int down = index + i * manager.rowCount;
             if (y + i < manager.rowCount && !dirObjs.ContainsKey("down"))
             {
-                if (objs[right].GetPowOffsetCount() > -1)
+                if (objs[down].GetPowOffsetCount() > -1)
                 {
-                    dirObjs.Add("down", objs[right]);
+                    dirObjs.Add("down", objs[down]);
                 }
             }
 
-            int left = index - i * manager.rowCount;
+            int up = index - i * manager.rowCount;
             if (y - i >= 0 && !dirObjs.ContainsKey("up"))
             {
-                if (objs[left].GetPowOffsetCount() > -1)
+                if (objs[up].GetPowOffsetCount() > -1)
                 {
-                    dirObjs.Add("up", objs[left]);
+                    dirObjs.Add("up", objs[up]);
                 }
             }
 
@@ -177,10 +174,8 @@ public class GridObj : MonoBehaviour
             return;
         }
 
-        IEnumerable<KeyValuePair<int, List<GridObj>>> q = null;
-
         //按照多少相同来排序
-        q = from kvp in sameDic orderby kvp.Value.Count descending select kvp;
+        IEnumerable<KeyValuePair<int, List<GridObj>>> q = from kvp in sameDic orderby kvp.Value.Count descending select kvp;
         //当上下左右无4个相同的情况下      和    上下左右组成的相同的组数只有2组
         if (sameDic.Count == 2)
         {
@@ -405,13 +400,13 @@ public class GridObj : MonoBehaviour
     /// </summary>
     public void SetScore(int value)
     {
-        int y = -1;
+        int level = -1;
         while (value != 0)
         {
             value = value / 2;
-            y++;
+            level++;
         }
-        SetPowOffsetCount(y);
+        SetPowOffsetCount(level);
     }
 
     public int GetPowOffsetCount()
