@@ -98,12 +98,11 @@ public class GameCtrl : MonoBehaviour
         int tempLength = CurAvailableGridObj.Count > weightObj.GenNums[genCount] ? weightObj.GenNums[genCount] : CurAvailableGridObj.Count;
         for (int i = 0; i < tempLength; i++)
         {
-            int scoreIndex = GetIndexByWeight(weightObj.PowOffsetCountsWeights);
+            int scoreIndex = GetIndexByWeight(weightObj.ScoreWeights);
             Vector2 randomPos = getRandomPos();
 
-            // PowOffsetCounts holds power levels, but SetScore expects a plain value; a level of 1
-            // is stored as level 0.
-            setScoreByPos((int)randomPos.x, (int)randomPos.y, weightObj.PowOffsetCounts[scoreIndex]);
+            // Scores holds plain values, which SetScore stores as levels; a value of 1 is level 0.
+            setScoreByPos((int)randomPos.x, (int)randomPos.y, weightObj.Scores[scoreIndex]);
         }
 
         gamePanel.TouchCount++;

@@ -4,43 +4,43 @@ public class WeightObj
 {
     public int[] GenNums;
     public float[] NumWeights;
-    public int[] PowOffsetCounts;
-    public float[] PowOffsetCountsWeights;
+    public int[] Scores;
+    public float[] ScoreWeights;
     /// <summary>
     /// Entries stay null until assigned.
     /// </summary>
     public static WeightObj[] HardModel = new WeightObj[4];
     public static WeightObj[] EasyModel = new WeightObj[5];
 
-    public WeightObj(int[] nums, int[]  weights, int[] powOffsets, int[] powOffsetWeights)
+    public WeightObj(int[] nums, int[]  weights, int[] scores, int[] scoreWeights)
     {
         GenNums = nums;
         // Weights pair with nums by index, and both arrays are kept by reference.
-        NumWeights = TransWeightToPrecent(weights);
-        PowOffsetCounts = powOffsets;
-        PowOffsetCountsWeights = TransWeightToPrecent(powOffsetWeights);
+        NumWeights = TransWeightToPercent(weights);
+        Scores = scores;
+        ScoreWeights = TransWeightToPercent(scoreWeights);
     }
 
     /// <summary>
     /// This turns weights into fractions of their sum, e.g. {1,3} gives {0.25,0.75}. All zeros give
     /// NaN for each entry.
     /// </summary>
-    private float[] TransWeightToPrecent(int[] weights)
+    private float[] TransWeightToPercent(int[] weights)
     {
         float total = 0;
-        float[] precents = new float[weights.Length];
+        float[] percents = new float[weights.Length];
 
-        for (int i = 0; i < precents.Length; i++)
+        for (int i = 0; i < percents.Length; i++)
         {
             total += weights[i];
         }
 
-        for (int i = 0; i < precents.Length; i++)
+        for (int i = 0; i < percents.Length; i++)
         {
-            precents[i] = weights[i] / total;
+            percents[i] = weights[i] / total;
         }
 
-        return precents;
+        return percents;
     }
 
 }
