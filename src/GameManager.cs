@@ -44,7 +44,7 @@ public class GameManager : MonoBehaviour
         return gameCtrl;
     }
 
-    public Sprite GetAltasSprite(string name)
+    public Sprite GetAtlasSprite(string name)
     {
         return atlas.GetSprite(name);
     }

@@ -220,7 +220,7 @@ public class GameTests : IDisposable
         Sprite sprite = Sprite.Create(texture, new Rect(1, 0, 2, 2), Vector2.one * 0.5f);
         sprite.name = "tile";
         GameManager.instance.atlas.Add(sprite);
-        Assert.Same(sprite, GameManager.instance.GetAltasSprite("tile"));
+        Assert.Same(sprite, GameManager.instance.GetAtlasSprite("tile"));
         Texture2D copy = (Texture2D)GameManager.instance.getTextureByName("tile");
         Assert.Equal(texture.GetPixels(1, 0, 2, 2), copy.GetPixels(0, 0, 2, 2));
     }
